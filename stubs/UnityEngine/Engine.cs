@@ -47,13 +47,12 @@ namespace UnityEngine
 		/// Takes a built hierarchy out of the scene: a prefab asset, never updated, touched by physics
 		/// or found.
 		/// </summary>
-		public static GameObject Asset (GameObject prefab)
+		public static void Asset (GameObject prefab)
 		{
 			prefab.asset = true;
 			objects.Remove (prefab);
 			foreach (Transform child in prefab.transform.children)
 				Asset (child.gameObject);
-			return prefab;
 		}
 
 		/// <summary>
@@ -69,8 +68,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// One frame: time goes on by dt times timeScale, trigger physics, Update, coroutines, value
-		/// polls, then the destroys that are due.
+		/// One frame: time goes on by dt times timeScale, trigger physics (none while time stands, as in
+		/// Unity), Update, coroutines, value polls, then the destroys that are due.
 		/// </summary>
 		public static void Frame (float dt)
 		{
