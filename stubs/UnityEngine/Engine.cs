@@ -130,13 +130,13 @@ namespace UnityEngine
 
 		internal static void Added (Component component)
 		{
-			if (started && component is MonoBehaviour && !component.gameObject.asset && component.gameObject.activeInHierarchy)
-				Wake (component);
 			// As Unity does, a new component gets new instances for its null serialized lists and
-			// [Serializable] classes.
+			// [Serializable] classes before it wakes.
 			foreach (FieldInfo field in SerializedFields (component.GetType ()))
 				if (field.GetValue (component) == null && IsDataClass (field.FieldType))
 					field.SetValue (component, Activator.CreateInstance (field.FieldType));
+			if (started && component is MonoBehaviour && !component.gameObject.asset && component.gameObject.activeInHierarchy)
+				Wake (component);
 		}
 
 		/// <summary>
@@ -248,14 +248,11 @@ namespace UnityEngine
 			copy.activeSelf = original.activeSelf;
 			copies [original] = copy;
 			copies [original.transform] = copy.transform;
+			if (parent != null)
+				copy.transform.parent = parent;
 			copy.transform.local_position = original.transform.local_position;
 			copy.transform.localScale = original.transform.localScale;
 			copy.transform.rotation = original.transform.rotation;
-			if (parent != null) {
-				copy.transform.parent = parent;
-				copy.transform.local_position = original.transform.local_position;
-				copy.transform.localScale = original.transform.localScale;
-			}
 			foreach (Component component in original.components)
 				if (!(component is Transform)) {
 					Component component_copy = (Component)Activator.CreateInstance (component.GetType ());
