@@ -11,7 +11,7 @@ using UnityStandardAssets.CrossPlatformInput;
 
 public static class Program
 {
-	public const float frame_time = 1 / 30f;
+	private const float frame_time = 1 / 30f;
 
 	public static void Main ()
 	{
