@@ -172,15 +172,12 @@ namespace UnityEngine
 		private static void Step (Routine routine)
 		{
 			routine.frame = Time.frame;
-			try {
-				if (routine.routine.MoveNext ()) {
-					routine.wake_time = Time.time + ((routine.routine.Current as WaitForSeconds)?.seconds ?? 0);
-					return;
-				}
-			} catch (Exception e) {
-				Console.WriteLine (e);
-			}
-			routines.Remove (routine);
+			bool running = false;
+			Guard (() => running = routine.routine.MoveNext ());
+			if (running)
+				routine.wake_time = Time.time + ((routine.routine.Current as WaitForSeconds)?.seconds ?? 0);
+			else
+				routines.Remove (routine);
 		}
 
 		internal static void Destroy (GameObject go, float t)
