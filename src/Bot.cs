@@ -486,13 +486,12 @@ public class Bot : MonoBehaviour
             min_distance = 100;
             num_min = 0;
 
-            if(atack_target == null)
-                for (int i = 0; i < atack_list.Count; ++i)
-                {
-                    if (atack_list[i].Equals(null)) continue;
-                    float distance = Vector3.Distance(atack_list[i].transform.position, transform.position);
-                    if (distance < min_distance) { num_min = i; min_distance = distance; }
-                }
+            for (int i = 0; i < atack_list.Count; ++i)
+            {
+                if (atack_list[i].Equals(null)) continue;
+                float distance = Vector3.Distance(atack_list[i].transform.position, transform.position);
+                if (distance < min_distance) { num_min = i; min_distance = distance; }
+            }
             // When nothing was found, num_min stays 0, so an empty list is caught by this count
             // check.
             if (atack_list.Count > num_min)
@@ -509,13 +508,12 @@ public class Bot : MonoBehaviour
             min_distance = 100;
             num_min = 0;
 
-            if(runner_target == null)
-                for (int i = 0; i < runner_list.Count; ++i)
-                {
-                    if (runner_list[i].Equals(null)) continue;
-                    float distance = Vector3.Distance(runner_list[i].transform.position, transform.position);
-                    if (distance < min_distance) { num_min = i; min_distance = distance; }
-                }
+            for (int i = 0; i < runner_list.Count; ++i)
+            {
+                if (runner_list[i].Equals(null)) continue;
+                float distance = Vector3.Distance(runner_list[i].transform.position, transform.position);
+                if (distance < min_distance) { num_min = i; min_distance = distance; }
+            }
             if (runner_list.Count > num_min)
             {
                 runner_target = runner_list[num_min];

@@ -59,14 +59,17 @@ public class BotTests : GameTest
 	[Fact]
 	public void BotsSeekFoodChaseSmallerCellsAndFleeBiggerOnes ()
 	{
-		Round (20, 3);
-		Bot chaser = PlaceBot (0, 40, 130, 150);
+		Round (20, 5);
+		Bot chaser = PlaceBot (0, 29, 130, 150);
 		Bot runner = PlaceBot (1, 10, 170, 150);
 		Bot eater = PlaceBot (2, 10, 50, 250);
+		// Below each, a prey and a threat nearer than the cell, which is listed first.
+		PlaceBot (3, 10, 130, 135, true);
+		PlaceBot (4, 29, 170, 135, true);
 		PlaceFood (60, 250);
 		Do ("wait 1");
-		Assert.True (chaser.transform.position.x > 132);
-		Assert.True (runner.transform.position.x > 172);
+		Assert.True (chaser.transform.position.y < 145);
+		Assert.True (runner.transform.position.y > 155);
 		Do ("wait 2");
 		Assert.Equal (11, eater.mass.Value);
 	}
