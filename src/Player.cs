@@ -278,7 +278,7 @@ public class Player : MonoBehaviour {
 
 		// Without input, a clone pulls fully toward its leader once more than 0.5 apart; with
 		// input it drifts gently.
-		if (CrossPlatformInputManager.GetAxis ("Horizontal") <= 0.05f && CrossPlatformInputManager.GetAxis ("Vertical") <= 0.05f) {
+		if (Mathf.Abs (CrossPlatformInputManager.GetAxis ("Horizontal")) <= 0.05f && Mathf.Abs (CrossPlatformInputManager.GetAxis ("Vertical")) <= 0.05f) {
 			if (player_for_separation != null && Vector3.Distance (player_for_separation.gameObject.transform.position, transform.position) > 0.5f) 
 				MoveTo (player_for_separation.gameObject.transform.position, 1.0f);
 		} else {

@@ -78,6 +78,10 @@ public class RoundTests : GameTest
 		Do ("wait 0.4");
 		Assert.Single (main.player_part);
 		Assert.Equal (30, player.mass.Value);
+
+		// Steering left, the part drifts after its leader and is not pulled in.
+		Do ("move -1 0", "jump", "wait 1");
+		Assert.True (Vector3.Distance (player.transform.position, main.player_part [1].transform.position) > 10);
 	}
 
 	[Fact]

@@ -103,6 +103,8 @@ namespace UnityEngine
 	{
 		public static float Sqrt (float f) { return (float)Math.Sqrt (f); }
 
+		public static float Abs (float f) { return Math.Abs (f); }
+
 		public static float Pow (float f, float p) { return (float)Math.Pow (f, p); }
 
 		public static float Clamp (float value, float min, float max) { return value < min ? min : value > max ? max : value; }
