@@ -28,7 +28,7 @@ public class SpawnController : MonoBehaviour {
 		//Spawn food
 		for(int i=0; i<MainController.Instance.count_food; i++)
 		{
-			GameObject go = Instantiate (food_prefab) as GameObject;
+			GameObject go = Instantiate (food_prefab);
 			go.transform.parent = food_transform;
 			go.transform.localScale = Vector3.one * 3;//scale
 			go.name = "food";
@@ -42,7 +42,7 @@ public class SpawnController : MonoBehaviour {
 		//Spawn bot
 		for(int i=0; i<MainController.Instance.count_bot; i++)
 		{
-			GameObject go = Instantiate (bot_prefab) as GameObject;
+			GameObject go = Instantiate (bot_prefab);
 			go.transform.parent = bot_transform;
 			go.transform.position =  new Vector3(Random.value * MainController.Instance.size_game_map,
 													Random.value * MainController.Instance.size_game_map, 
@@ -67,7 +67,7 @@ public class SpawnController : MonoBehaviour {
 
 	public void InitPlayer()
 	{
-		GameObject go = Instantiate (player_prefab) as GameObject;
+		GameObject go = Instantiate (player_prefab);
 		go.name = "PlayerP";
 		Player player = go.GetComponent<Player> ();
 		MainController.Instance.player = player;
