@@ -206,7 +206,7 @@ public class MainController : MonoBehaviour
 				    	+ Vector3.right * (size_real_sprite / 2 + i * size_real_sprite)
 				    	+ Vector3.forward * background_transform.transform.position.z;
 
-				GameObject go = INSTA (new GameObject (), background_transform, position, k_scale_sprite, "back" + i + j);
+				GameObject go = PlaceObject (new GameObject (), background_transform, position, k_scale_sprite, "back" + i + j);
 				go.AddComponent<SpriteRenderer> ().sprite = background_sprite;
 			}
 		}
@@ -229,13 +229,11 @@ public class MainController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Despite the name, nothing is instantiated: the given object is only parented, scaled,
-	/// positioned and renamed.
+	/// The given object is only parented, scaled, positioned and renamed; nothing is instantiated.
 	/// </summary>
-	private GameObject INSTA(GameObject prefab,
+	private GameObject PlaceObject(GameObject go,
 		GameObject path_ob, Vector3 position, float scale_k, string name_ob)
 	{
-		GameObject go = prefab;
 		go.transform.parent = path_ob.transform;
 		go.transform.localScale = Vector3.one * scale_k;
 		go.transform.position = position;
