@@ -116,18 +116,15 @@ public class MainController : MonoBehaviour
 		stat_time_game = 0;
 
 		List<Bot> list_bots = new List<Bot> (FindObjectsOfType<Bot> ());
-		int count_bots=list_bots.Count;
-		for (int i = 0; i < count_bots; i++) 
+		for (int i = 0; i < list_bots.Count; i++) 
 			Destroy (list_bots [i].gameObject);
 
 		List<Food> list_food = new List<Food> (FindObjectsOfType<Food> ());
-		int count_food = list_food.Count;
-		for (int i = 0; i < count_food; i++) 
+		for (int i = 0; i < list_food.Count; i++) 
 			Destroy (list_food [i].gameObject);
 
 		List<Player> list_player=new List<Player>(FindObjectsOfType<Player>());
-		int count_player=list_player.Count;
-		for (int i = 0; i < count_player; i++)
+		for (int i = 0; i < list_player.Count; i++)
 			Destroy (list_player [i].gameObject);
 		
 		player_part = new List<Player>();
