@@ -358,7 +358,7 @@ public class Bot : MonoBehaviour
                     }
                     if(bot_for_separation != main.bot_part_mass[number][0])
                         bot_for_separation.is_clone = true;
-                    Destroy2(gameObject);
+                    HideAndDestroy(gameObject);
                 }
             }
         }).AddTo(this);
@@ -368,7 +368,7 @@ public class Bot : MonoBehaviour
     /// Deactivating first hides the object and stops its triggers at once; the actual destroy
     /// follows one second later.
     /// </summary>
-    private void Destroy2(GameObject gm)
+    private void HideAndDestroy(GameObject gm)
     {
         gm.SetActive(false);
         Destroy(gm, 1);
@@ -433,7 +433,7 @@ public class Bot : MonoBehaviour
                 }
             }        
             main.bot_part_mass[number].Remove(this);
-            Destroy2(gameObject);
+            HideAndDestroy(gameObject);
         }
         
 

@@ -192,7 +192,7 @@ public class Player : MonoBehaviour {
 								bot.runner_target = main.player.gameObject;
 							}
 
-						Destroy2(gameObject);
+						HideAndDestroy(gameObject);
 					}
 				}).AddTo (this);
 	}
@@ -200,7 +200,7 @@ public class Player : MonoBehaviour {
 	/// <summary>
 	/// Deactivated at once so it stops colliding and moving, destroyed a second later.
 	/// </summary>
-	private void Destroy2(GameObject gm)
+	private void HideAndDestroy(GameObject gm)
 	{
 		is_dead = true;
 		gm.SetActive (false);
@@ -239,10 +239,10 @@ public class Player : MonoBehaviour {
 					p_part.player_for_separation = main.player;
 
 			main.player_part.Remove (this);
-			Destroy2 (gameObject);
+			HideAndDestroy (gameObject);
 		} else {
 			main.EndGame ();
-			Destroy2 (gameObject);
+			HideAndDestroy (gameObject);
 			Ads.Instance.ShowAd ();
 		}
 	}
