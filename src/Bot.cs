@@ -292,8 +292,8 @@ public class Bot : MonoBehaviour
     /// </summary>
     public void Separation()
     {
-        GameObject Paragon = Instantiate(gameObject);  
-        Bot part2 = Paragon.GetComponent<Bot>();
+        GameObject go = Instantiate(gameObject);
+        Bot part2 = go.GetComponent<Bot>();
         part2.Init(number);
         part2.sprite_renderer.color = sprite_renderer.color;
         part2.is_clone = true;
@@ -534,8 +534,8 @@ public class Bot : MonoBehaviour
         // Speed falls with the square root of mass and never drops below the 0.1 base term, scaled
         // by 40 and the frame time.
         float speed_tick = (0.1f + Mathf.Sqrt(speed / mass.Value) * 0.65f) * 40 * Time.deltaTime;
-        Vector3 veloctiy = new Vector3(direction.x, direction.y, 0);
-        transform.Translate(veloctiy * speed_tick);
+        Vector3 velocity = new Vector3(direction.x, direction.y, 0);
+        transform.Translate(velocity * speed_tick);
 
         // Keeps the bot delta_granica_polya inside the square map edges.
         x_pos = Mathf.Clamp(transform.position.x, main.delta_granica_polya, MainController.Instance.size_game_map - main.delta_granica_polya);
@@ -548,8 +548,8 @@ public class Bot : MonoBehaviour
         Vector3 v3_dir = transform.position - v3;
         Vector3 direction = Vector3.Normalize(v3_dir);
         float speed_tick = (0.1f + Mathf.Sqrt(speed / mass.Value) * 0.65f) * 40 * Time.deltaTime;
-        Vector3 veloctiy = new Vector3(direction.x, direction.y, 0);
-        transform.Translate(veloctiy * speed_tick);
+        Vector3 velocity = new Vector3(direction.x, direction.y, 0);
+        transform.Translate(velocity * speed_tick);
 
         x_pos = Mathf.Clamp(transform.position.x, main.delta_granica_polya, MainController.Instance.size_game_map - main.delta_granica_polya);
         y_pos = Mathf.Clamp(transform.position.y, main.delta_granica_polya, MainController.Instance.size_game_map - main.delta_granica_polya);
