@@ -66,11 +66,11 @@ public class Player : MonoBehaviour {
 						// A bot can be eaten only when this cell is at least k_size_eat times
 						// heavier.
 						if ((float)mass.Value / bot.mass.Value >= main.k_size_eat) {
-							float bot_r = bot.sprite_renderer.bounds.size.x; 
-							float player_r = sprite_renderer.bounds.size.x;
+							float bot_size = bot.sprite_renderer.bounds.size.x; 
+							float player_size = sprite_renderer.bounds.size.x;
 							// The bot's centre must be well inside this cell: distance at most
 							// half this width minus a quarter of the bot's width.
-							if (Vector3.Distance (transform.position, coll.gameObject.transform.position) <= (player_r / 2 - bot_r / 4)) {
+							if (Vector3.Distance (transform.position, coll.gameObject.transform.position) <= (player_size / 2 - bot_size / 4)) {
 								mass.Value += bot.mass.Value;
 								main.stat_eat_mass += bot.mass.Value;
 								main.stat_eat_bot++;
