@@ -107,7 +107,7 @@ public static class Program
 				+ " s  jump button: " + (ui.jump_button.activeSelf ? "shown" : "hidden") + "  camera: " + main.camera.transform.position);
 			foreach (Player part in main.player_part)
 				screen.AppendLine ("  cell: mass " + part.mass.Value + " at " + part.transform.position + "  " + part.sprite_renderer.sprite.name);
-			screen.AppendLine ("  bots: " + string.Join (" ", main.bot_part_mass.Select (parts => parts.Sum (part => part.mass.Value)))
+			screen.AppendLine ("  bots: " + string.Join (" ", main.bot_parts.Select (parts => parts.Sum (part => part.mass.Value)))
 				+ "  food: " + main.spawn.food_list.Count (f => f.Active));
 		}
 		return screen.ToString ().TrimEnd ();

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// A computer opponent or one of its split parts. All parts of one opponent share the same number
-/// and are listed in main.bot_part_mass[number].
+/// and are listed in main.bot_parts[number].
 /// </summary>
 public class Bot : MonoBehaviour
 {
@@ -80,7 +80,7 @@ public class Bot : MonoBehaviour
 
         // Registration comes before the triggers are wired, so the "same owner" checks below
         // already see this part.
-        main.bot_part_mass[number].Add(this);
+        main.bot_parts[number].Add(this);
 
         StartCoroutine(crt_Diet());
         StartCoroutine(crt_Eater());
@@ -123,12 +123,12 @@ public class Bot : MonoBehaviour
                 Bot bot = coll.GetComponent<Bot>();
                 // Parts of the same opponent are never added as prey or threats. A bot counts as
                 // prey when this mass divided by its mass is at least k_size_eat.
-                if (!main.bot_part_mass[number].Exists(b => b == bot) && mass.Value * 1f / bot.mass.Value >= main.k_size_eat)
+                if (!main.bot_parts[number].Exists(b => b == bot) && mass.Value * 1f / bot.mass.Value >= main.k_size_eat)
                 {
                     atack_list.Add(coll.gameObject);
                     is_atack = true;
                 }
-                if (!main.bot_part_mass[number].Exists(b => b == bot) && bot.mass.Value * 1f / mass.Value >= main.k_size_eat)
+                if (!main.bot_parts[number].Exists(b => b == bot) && bot.mass.Value * 1f / mass.Value >= main.k_size_eat)
                 {
                     runner_list.Add(coll.gameObject);
                     is_runner = true;
@@ -215,7 +215,7 @@ public class Bot : MonoBehaviour
                 // also stops once max_count_part parts exist.
                 if (mass.Value * 0.5f / bot.mass.Value >= main.k_size_eat && mass.Value >= 3 * start_mass && Random.value >= 0.2f)
                 {
-                    if (main.bot_part_mass[number].Count < main.max_count_part) Separation();
+                    if (main.bot_parts[number].Count < main.max_count_part) Separation();
                     is_atack = true;
                 }
             }
@@ -224,7 +224,7 @@ public class Bot : MonoBehaviour
                 Player p = coll.GetComponent<Player>();
                 if (mass.Value * 0.5f / p.mass.Value >= main.k_size_eat && mass.Value >= 3 * start_mass && Random.value >= 0.2f)
                 {
-                    if (main.bot_part_mass[number].Count < main.max_count_part) Separation();
+                    if (main.bot_parts[number].Count < main.max_count_part) Separation();
                     is_atack = true;
                 }
             }
@@ -335,14 +335,14 @@ public class Bot : MonoBehaviour
                     
                     bot_for_separation.is_clone = false;
                     GetComponent<Collider2D>().enabled = false;
-                    main.bot_part_mass[number].Remove(this);
+                    main.bot_parts[number].Remove(this);
                     if (bot_for_separation != null)
                     {
                         bot_for_separation.mass.Value += mass.Value;
                         mass.Value = 0;
                     }                        
                     else
-                        bot_for_separation = main.bot_part_mass[number][0];
+                        bot_for_separation = main.bot_parts[number][0];
                     // Other bots that target the merged part are reset so they do not chase an
                     // object that is being destroyed.
                     List<Bot> all_bots = new List<Bot>(FindObjectsOfType<Bot>());
@@ -356,7 +356,7 @@ public class Bot : MonoBehaviour
                         }
                         
                     }
-                    if(bot_for_separation != main.bot_part_mass[number][0])
+                    if(bot_for_separation != main.bot_parts[number][0])
                         bot_for_separation.is_clone = true;
                     HideAndDestroy(gameObject);
                 }
@@ -407,7 +407,7 @@ public class Bot : MonoBehaviour
     /// </summary>
     public void Die()
     {
-        if(main.bot_part_mass[number].Count <= 1)
+        if(main.bot_parts[number].Count <= 1)
         {
             transform.position = new Vector3(Random.value * MainController.Instance.size_game_map, Random.value * MainController.Instance.size_game_map, 0);
             mass.Value = start_mass;
@@ -422,17 +422,17 @@ public class Bot : MonoBehaviour
         {
             // When the lead part (index 0) dies, part 1 becomes the entry in spawn.bot_list, and
             // every part is re-pointed to it before the removal.
-            if(main.bot_part_mass[number].IndexOf(this) == 0)
+            if(main.bot_parts[number].IndexOf(this) == 0)
             {
-                main.spawn.bot_list[number] = main.bot_part_mass[number][1];
+                main.spawn.bot_list[number] = main.bot_parts[number][1];
                 main.spawn.bot_list[number].is_time_connect = false;
                 main.spawn.bot_list[number].is_clone = false;
-                foreach (Bot bot in main.bot_part_mass[number])
+                foreach (Bot bot in main.bot_parts[number])
                 {
                     bot.bot_for_separation = main.spawn.bot_list[number];
                 }
             }        
-            main.bot_part_mass[number].Remove(this);
+            main.bot_parts[number].Remove(this);
             HideAndDestroy(gameObject);
         }
         

@@ -36,10 +36,10 @@ public class MainController : MonoBehaviour
 
 	public List<Player> player_part;
 	/// <summary>
-	/// One list per bot, indexed like bot_part_mass[i] for i below count_bot; rebuilt on every
+	/// One list per bot, indexed like bot_parts[i] for i below count_bot; rebuilt on every
 	/// StartGame.
 	/// </summary>
-	public List<Bot>[] bot_part_mass;
+	public List<Bot>[] bot_parts;
 
 	[Header("Game Stat")]
 	public bool is_game;
@@ -129,9 +129,9 @@ public class MainController : MonoBehaviour
 		
 		player_part = new List<Player>();
 		// Sized from count_bot, which must match the number of bots SpawnController creates.
-		bot_part_mass = new List<Bot>[count_bot];
-		for (int i = 0; i < bot_part_mass.Length; i++)
-			bot_part_mass [i] = new List<Bot> ();
+		bot_parts = new List<Bot>[count_bot];
+		for (int i = 0; i < bot_parts.Length; i++)
+			bot_parts [i] = new List<Bot> ();
 		
 		// The player must exist before spawn.Init, which measures bot distance from it.
 		spawn.InitPlayer ();

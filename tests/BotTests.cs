@@ -42,9 +42,9 @@ public class BotTests : GameTest
 		Round (10, 1);
 		Bot bot = PlaceBot (0, 60, 50, 50, true);
 		bot.Separation ();
-		Bot part = main.bot_part_mass [0] [1];
+		Bot part = main.bot_parts [0] [1];
 		bot.Die ();
-		Assert.Equal (new[] { part }, main.bot_part_mass [0]);
+		Assert.Equal (new[] { part }, main.bot_parts [0]);
 		Assert.Same (part, main.spawn.bot_list [0]);
 		Assert.False (part.is_clone);
 		Assert.False (bot.gameObject.activeSelf);
@@ -82,8 +82,8 @@ public class BotTests : GameTest
 		PlaceBot (1, 10, 110, 100, true);
 		NextRandom (v => v >= 0.2f);
 		Do ("wait 0.1");
-		Assert.Equal (2, main.bot_part_mass [0].Count);
+		Assert.Equal (2, main.bot_parts [0].Count);
 		Do ("wait 3");
-		Assert.Equal (new[] { hunter }, main.bot_part_mass [0]);
+		Assert.Equal (new[] { hunter }, main.bot_parts [0]);
 	}
 }
