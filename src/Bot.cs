@@ -529,8 +529,7 @@ public class Bot : MonoBehaviour
 
     private void MoveTo(Vector3 v3)
     {
-        Vector3 v3_dir = v3 - transform.position;
-        Vector3 direction = Vector3.Normalize(v3_dir);
+        Vector3 direction = Vector3.Normalize(v3 - transform.position);
         // Speed falls with the square root of mass and never drops below the 0.1 base term, scaled
         // by 40 and the frame time.
         float speed_tick = (0.1f + Mathf.Sqrt(speed / mass.Value) * 0.65f) * 40 * Time.deltaTime;
@@ -545,8 +544,7 @@ public class Bot : MonoBehaviour
 
     private void MoveOut(Vector3 v3)
     {
-        Vector3 v3_dir = transform.position - v3;
-        Vector3 direction = Vector3.Normalize(v3_dir);
+        Vector3 direction = Vector3.Normalize(transform.position - v3);
         float speed_tick = (0.1f + Mathf.Sqrt(speed / mass.Value) * 0.65f) * 40 * Time.deltaTime;
         Vector3 velocity = new Vector3(direction.x, direction.y, 0);
         transform.Translate(velocity * speed_tick);

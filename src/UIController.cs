@@ -146,8 +146,7 @@ public class UIController : MonoBehaviour {
 		eat_bot.text = "" + main.stat_eat_bot;
 		TimeSpan t = TimeSpan.FromSeconds(main.stat_time_game);
 		// Minutes wrap at an hour; only minutes and seconds are shown.
-		string s = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
-		time_game.text = s;
+		time_game.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
 	}
 
 	public void ShowPrefsSettings()
